@@ -201,6 +201,7 @@ namespace TdsServer
                     {
                         foreach ((string name, object value) in parameters)
                             cmd.Parameters.AddWithValue(name, value ?? DBNull.Value);
+                        int changes = SQLitePCL.raw.sqlite3_total_changes(db.Handle);
                         using (SqliteDataReader reader = cmd.ExecuteReader())
                         {
                             do
@@ -208,7 +209,8 @@ namespace TdsServer
                                 if (reader.FieldCount > 0)
                                     WriteResult(reader, w, rpc);
                             } while (reader.NextResult());
-                            count = reader.RecordsAffected;
+                            // RecordsAffected also counts, after DDL, the rows of the DML before it.
+                            count = reader.RecordsAffected < 0 ? -1 : SQLitePCL.raw.sqlite3_total_changes(db.Handle) - changes;
                         }
                     }
                 }
@@ -251,12 +253,12 @@ namespace TdsServer
             w.Write((ushort)n);
             for (int i = 0; i < n; i++)
             {
-                string t = types[i] ?? "";
+                string t = types[i] ?? reader.GetDataTypeName(i).ToUpperInvariant();
                 bool wide = rows.Any(r => r[i] is long v && (v < int.MinValue || v > int.MaxValue));
                 columns[i] = t.Contains("BIGINT") || t.Contains("INT") && wide ? ((byte)0x26, 8) : t.Contains("INT") ? ((byte)0x26, 4)
                     : t.Contains("REAL") || t.Contains("FLOA") || t.Contains("DOUB") ? ((byte)0x6D, 8)
                     : t.Contains("DATE") || t.Contains("TIME") ? ((byte)0x6F, 8)
-                    : t.Contains("BLOB") ? ((byte)0xA5, 0xFFFF) : ((byte)0xE7, 0xFFFF);
+                    : t.Contains("BLOB") || rows.Any(r => r[i] is byte[]) ? ((byte)0xA5, 0xFFFF) : ((byte)0xE7, 0xFFFF);
                 w.Write(0);
                 w.Write((ushort)1);
                 w.Write(columns[i].Type);
