@@ -1,14 +1,14 @@
 namespace Misadex.DataConn
 {
     /// <summary>
-    /// Connection details for the Northwind_bi database; nothing here reads application settings.
+    /// Connection details for the Northwind_bi database, from application settings (BIConnStr).
     /// </summary>
     public static class BIConn
     {
         /// <summary>
         /// endre denne for å endre hvilken database man skal rette seg mot
         /// </summary>
-        public static string DBConnectString { get { return "server=dbserver.example;database=Northwind_bi;uid=appuser;pwd=<password>"; } }
+        public static string DBConnectString { get { return Misadex.DataConn.Properties.Settings.Default.BIConnStr; } }
         /// <summary>
         /// Each read builds a new, unopened connection that the caller must open and dispose.
         /// </summary>

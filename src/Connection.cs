@@ -13,9 +13,9 @@ namespace Misadex.DataConn
         /// <returns>new connection</returns>
         public static System.Data.SqlClient.SqlConnection DB { get { return new System.Data.SqlClient.SqlConnection(DBConnectString); } }
         /// <summary>
-        /// Always this fixed database, whatever the settings, so LogError writes here.
+        /// The error database from application settings (ErrorDBConnStr), so LogError writes here.
         /// </summary>
-        public static System.Data.SqlClient.SqlConnection ErrorDB { get { return new System.Data.SqlClient.SqlConnection("server=dbserver.example;database=devtest;uid=appuser;pwd=<password>"); } }
+        public static System.Data.SqlClient.SqlConnection ErrorDB { get { return new System.Data.SqlClient.SqlConnection(Misadex.DataConn.Properties.Settings.Default.ErrorDBConnStr); } }
         /// <summary>
         /// Runs the LogError stored procedure; errors from opening or executing reach the caller.
         /// </summary>

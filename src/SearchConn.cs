@@ -5,7 +5,7 @@ namespace Misadex.DataConn
         /// <summary>
         /// endre denne for å endre hvilken database man skal rette seg mot
         /// </summary>
-        public static string DBConnectString { get { return "server=dbserver.example;database=search;uid=sa;pwd=<password>"; } }
+        public static string DBConnectString { get { return Misadex.DataConn.Properties.Settings.Default.SearchConnStr; } }
         /// <summary>
         /// Each read creates a new, unopened connection that the caller must open and dispose.
         /// </summary>

@@ -30,5 +30,32 @@ namespace Misadex.DataConn.Properties {
                 return ((string)(this["YellowBaseConnStr"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("server=dbserver.example;database=Northwind_bi;uid=appuser;pwd=<password>")]
+        public string BIConnStr {
+            get {
+                return ((string)(this["BIConnStr"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("server=dbserver.example;database=search;uid=sa;pwd=<password>")]
+        public string SearchConnStr {
+            get {
+                return ((string)(this["SearchConnStr"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("server=dbserver.example;database=devtest;uid=appuser;pwd=<password>")]
+        public string ErrorDBConnStr {
+            get {
+                return ((string)(this["ErrorDBConnStr"]));
+            }
+        }
     }
 }

@@ -22,6 +22,8 @@ namespace Misadex.DataConn.Tests
         [Fact]
         public void FixedConnectionsOpenOnTheirDatabases()
         {
+            Assert.Equal("server=dbserver.example;database=Northwind_bi;uid=biuser;pwd=test", BIConn.DBConnectString);
+            Assert.Equal("server=dbserver.example;database=search;uid=searchuser;pwd=test", SearchConn.DBConnectString);
             using (SqlConnection bi = BIConn.DB)
             using (SqlConnection search = SearchConn.DB)
             {

@@ -10,6 +10,7 @@ namespace Misadex.DataConn.Tests
         [Fact]
         public void LogErrorWritesToTheErrorDatabase()
         {
+            Assert.Equal("server=dbserver.example;database=devtest;uid=erroruser;pwd=test", Connection.ErrorDB.ConnectionString);
             Connection.LogError("from LogError");
             Assert.Equal(1, new QuickSql().ScalarQuery(Connection.ErrorDB.ConnectionString, "select count(*) from Misadex_ErrorLog where ErrorTxt = 'from LogError'"));
         }
