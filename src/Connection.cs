@@ -28,8 +28,14 @@ namespace Misadex.DataConn
             logCommand.Parameters.AddWithValue("@ErrorTxt",ErrorTxt);
             logCommand.Connection = DB;
             DB.Open();
-            logCommand.ExecuteNonQuery();
-            DB.Close();
+            try
+            {
+                logCommand.ExecuteNonQuery();
+            }
+            finally
+            {
+                DB.Close();
+            }
         }
     }
 }
