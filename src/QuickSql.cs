@@ -210,6 +210,7 @@ namespace Misadex.DataConn
                 }
                 catch (Exception x)
                 {
+                    da.SelectCommand.Connection.Close();
                     ErrorLog.Insert(x, "QuickSql|ScalarQuery");
                 }
 
