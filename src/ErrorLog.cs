@@ -14,8 +14,14 @@ namespace Misadex.DataConn
             SqlCmd cmd = new SqlCmd("INSERT INTO Misadex_ErrorLog (ErrorTxt, ErrorDate) VALUES (@Txt, GETDATE())");
             // Declared as varchar(1024), so longer text is cut to that length when sent.
             cmd.AddParamater("@Txt", System.Data.SqlDbType.VarChar, 1024, Txt);
-            cmd.ExecuteNonQuery();
-            cmd.Close();
+            try
+            {
+                cmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                cmd.Close();
+            }
 
         }
 
