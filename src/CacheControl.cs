@@ -23,9 +23,7 @@ namespace Misadex.DataConn
                     conn.Open();
                     // The unboxing cast works only when State is bigint; any other type throws and
                     // ends in the catch.
-                    long result = (long)cmd.ExecuteScalar();
-
-                    State = result;
+                    State = (long)cmd.ExecuteScalar();
 
                     return (LastState != State);
                 }
@@ -56,9 +54,7 @@ namespace Misadex.DataConn
                 try
                 {
                     conn.Open();
-                    int id = (int)cmd.ExecuteScalar();
-
-                    return id;
+                    return (int)cmd.ExecuteScalar();
                 }
                 catch
                 {
