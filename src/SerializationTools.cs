@@ -11,14 +11,12 @@ namespace Misadex.DataConn
         /// </summary>
         public static string UTF8ByteArrayToString(byte[] characters)
         {
-            System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding();
-            return (encoding.GetString(characters));
+            return new UTF8Encoding().GetString(characters);
         }
 
         public static Byte[] StringToUTF8ByteArray(String pXmlString)
         {
-            System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding();
-            return (encoding.GetBytes(pXmlString));
+            return new UTF8Encoding().GetBytes(pXmlString);
         }
     }
 }
